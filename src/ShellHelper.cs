@@ -59,6 +59,13 @@ namespace WinShell
             process.Start();
         }
 
+        // The entry that RunDLL32 calls with the rest of its command line, "Caption%%Body"
+        public static void ShowMessage(String CommandLine)
+        {
+            int marker = CommandLine.IndexOf("%%");
+            System.Windows.Forms.MessageBox.Show(CommandLine.Substring(marker + 2), CommandLine.Substring(0, marker));
+        }
+
         unsafe static public void ThrowUnexpectedException()
         {
             // With a debugger attached, execution stops here before the native exception is
@@ -212,6 +219,47 @@ namespace WinShell
         private void OnDispose()
         {
             Release();
+        }
+
+        // Owns pId, the child ID list that the enumerator of pParentFolder handed out
+        unsafe internal ShellItem(IShellFolder* pParentFolder, _ITEMIDLIST* pId)
+        {
+            _ShellFolder = new ShellFolderHandle(pParentFolder);
+            _WS_ShellLibrary = new ShellLibraryHandle();
+            _pId = pId;
+
+            // SFGAO_FOLDER | SFGAO_FILESYSTEM | SFGAO_HASSUBFOLDER
+            UInt32 rgfInOut = 0xE0000000u;
+            if (pParentFolder->GetAttributesOf(1u, &pId, &rgfInOut) == 0)
+                _rgfInOut = rgfInOut;
+
+            STRRET name;
+            // SHGDN_FORPARSING, answered as STRRET_WSTR
+            if (pParentFolder->GetDisplayNameOf(pId, 0x8000u, &name) == 0 && name.uType == 0)
+            {
+                _ParsingName = new String(name.pOleStr);
+                NativeHelpers.CoTaskMemFree(name.pOleStr);
+            }
+        }
+
+        ~ShellItem()
+        {
+            Dispose(false);
+        }
+
+        unsafe internal IShellFolder* ParentFolder
+        {
+            get { return _ShellFolder.op_Implicit(); }
+        }
+
+        internal String ParsingName
+        {
+            get { return _ParsingName; }
+        }
+
+        internal UInt32 Attributes
+        {
+            get { return _rgfInOut; }
         }
 
         unsafe public _ITEMIDLIST* IdList
@@ -426,6 +474,24 @@ namespace WinShell
         public static event ShellChangeEventHandler ShellChange;
 
         public static String ShellLibraryParsingName = null;
+
+        // The desktop, the root of the shell namespace
+        unsafe public ShellFolder()
+        {
+            _ShellFolder = new ShellFolderHandle();
+            NativeHelpers.SHGetDesktopFolder(_ShellFolder.op_AddressOf());
+            _ChildItems = new ShellItems(_ShellFolder.op_Implicit(), null);
+        }
+
+        // The folder of an item that another folder's ChildItems gave
+        unsafe public ShellFolder(ShellItem item)
+        {
+            _ShellFolder = new ShellFolderHandle();
+            Guid IID_IShellFolder = new Guid("000214E6-0000-0000-C000-000000000046");
+            item.ParentFolder->BindToObject(item.IdList, null, &IID_IShellFolder, (void**)_ShellFolder.op_AddressOf());
+            _CurrentItem = item;
+            _ChildItems = new ShellItems(_ShellFolder.op_Implicit(), item);
+        }
 
         public static void _ShellWindowNotifyProc(UInt32 nID, String s1, String s2)
         {
