@@ -61,7 +61,7 @@ namespace WinShellExample
             EnumObjectFlags flags = args.Length > 1 ? (EnumObjectFlags)Enum.Parse(typeof(EnumObjectFlags), args[1]) : 0;
             ShellFolder folder = new ShellFolder();
             folder.Flags = flags;
-            for (int i = 2; i < args.Length; i++)
+            for (Int32 i = 2; i < args.Length; i++)
             {
                 foreach (ShellItem item in folder.ChildItems)
                 {

@@ -62,7 +62,7 @@ namespace WinShell
         // The entry that RunDLL32 calls with the rest of its command line, "Caption%%Body"
         public static void ShowMessage(String CommandLine)
         {
-            int marker = CommandLine.IndexOf("%%");
+            Int32 marker = CommandLine.IndexOf("%%");
             System.Windows.Forms.MessageBox.Show(CommandLine.Substring(marker + 2), CommandLine.Substring(0, marker));
         }
 

@@ -10,7 +10,7 @@ public static class RunDLL32
 {
     public static void Main(String[] args)
     {
-        int comma = args[0].LastIndexOf(',');
+        Int32 comma = args[0].LastIndexOf(',');
         String path = args[0].Substring(0, comma);
         if (!File.Exists(path))
             path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(path));

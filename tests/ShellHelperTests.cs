@@ -67,7 +67,7 @@ namespace WinShell.Tests
         {
             ShellHelper.ShowMessageInExternalProcess("WinShell test message", "Shown by another process");
             String windows = "";
-            for (int i = 0; i < 100 && !windows.Contains("\"WinShell test message\""); i++)
+            for (Int32 i = 0; i < 100 && !windows.Contains("\"WinShell test message\""); i++)
             {
                 Thread.Sleep(200);
                 Run("xwininfo", "-root -tree", out windows);
