@@ -57,6 +57,8 @@ namespace WinShell
             // The message is shown in another process, so this call returns without waiting for
             // the box to close.
             process.Start();
+            // Closes only this side's handle to the process; the message box stays up
+            process.Dispose();
         }
 
         // The entry that RunDLL32 calls with the rest of its command line, "Caption%%Body"
