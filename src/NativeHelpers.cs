@@ -153,15 +153,15 @@ namespace WinShell
 namespace WinShell.ATL
 {
     // The 8-byte slots behind the handles, each holding one interface pointer
-    internal struct ThreadSlot
+    internal struct ShellFolderSlot
     {
     }
 
-    internal struct ServerSlot
+    internal struct ShellLibrarySlot
     {
     }
 
-    internal struct ComObjectSlot
+    internal struct EnumIdListSlot
     {
     }
 }

@@ -89,13 +89,13 @@ namespace WinShell
     // Smart pointer class for IShellFolder
     public partial class ShellFolderHandle : IDisposable
     {
-        unsafe private ATL.ThreadSlot* p;
+        unsafe private ATL.ShellFolderSlot* p;
 
         unsafe public ShellFolderHandle()
         {
             // The slot holds one 8-byte interface pointer and is set to zero, so the accessors
             // return null until something writes to it through op_AddressOf.
-            ATL.ThreadSlot* t = (ATL.ThreadSlot*)NativeHelpers.@new(8ul);
+            ATL.ShellFolderSlot* t = (ATL.ShellFolderSlot*)NativeHelpers.@new(8ul);
             if (t != null)
                 *((Int64*)t) = 0;
             p = t;
@@ -145,13 +145,13 @@ namespace WinShell
     // Smart pointer class for IShellLibrary
     public partial class ShellLibraryHandle : IDisposable
     {
-        unsafe private ATL.ServerSlot* p;
+        unsafe private ATL.ShellLibrarySlot* p;
 
         unsafe public ShellLibraryHandle()
         {
             // Same 8-byte zeroed slot layout as ShellFolderHandle; here it holds the library
             // interface pointer.
-            ATL.ServerSlot* t = (ATL.ServerSlot*)NativeHelpers.@new(8ul);
+            ATL.ShellLibrarySlot* t = (ATL.ShellLibrarySlot*)NativeHelpers.@new(8ul);
             if (t != null)
                 *((Int64*)t) = 0;
             p = t;
@@ -327,13 +327,13 @@ namespace WinShell
     // Smart pointer class for IEnumIDList interface
     public partial class EnumIdListHandle : IDisposable
     {
-        unsafe private ATL.ComObjectSlot* p;
+        unsafe private ATL.EnumIdListSlot* p;
 
         unsafe public EnumIdListHandle()
         {
             // Same 8-byte zeroed slot layout; here it holds the IEnumIDList pointer for the
             // enumeration.
-            ATL.ComObjectSlot* t = (ATL.ComObjectSlot*)NativeHelpers.@new(8ul);
+            ATL.EnumIdListSlot* t = (ATL.EnumIdListSlot*)NativeHelpers.@new(8ul);
             if (t != null)
                 *((Int64*)t) = 0;
             p = t;
