@@ -95,10 +95,9 @@ namespace WinShell
         {
             // The slot holds one 8-byte interface pointer and is set to zero, so the accessors
             // return null until something writes to it through op_AddressOf.
-            ATL.ShellFolderSlot* t = (ATL.ShellFolderSlot*)NativeHelpers.@new(8ul);
-            if (t != null)
-                *((Int64*)t) = 0;
-            p = t;
+            p = (ATL.ShellFolderSlot*)NativeHelpers.@new(8ul);
+            if (p != null)
+                *((Int64*)p) = 0;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -151,10 +150,9 @@ namespace WinShell
         {
             // Same 8-byte zeroed slot layout as ShellFolderHandle; here it holds the library
             // interface pointer.
-            ATL.ShellLibrarySlot* t = (ATL.ShellLibrarySlot*)NativeHelpers.@new(8ul);
-            if (t != null)
-                *((Int64*)t) = 0;
-            p = t;
+            p = (ATL.ShellLibrarySlot*)NativeHelpers.@new(8ul);
+            if (p != null)
+                *((Int64*)p) = 0;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -333,10 +331,9 @@ namespace WinShell
         {
             // Same 8-byte zeroed slot layout; here it holds the IEnumIDList pointer for the
             // enumeration.
-            ATL.EnumIdListSlot* t = (ATL.EnumIdListSlot*)NativeHelpers.@new(8ul);
-            if (t != null)
-                *((Int64*)t) = 0;
-            p = t;
+            p = (ATL.EnumIdListSlot*)NativeHelpers.@new(8ul);
+            if (p != null)
+                *((Int64*)p) = 0;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
