@@ -496,7 +496,7 @@ namespace WinShell
         {
             // The cases are single SHCNE_* bit values. A notification that combines bits, or has
             // an unlisted value, matches no case and raises no event.
-            switch ((int)nID)
+            switch (nID)
             {
                 case 1: // SHCNE_RENAMEITEM
                     // The null check stops a raise when nobody is subscribed, because ShellChange
