@@ -514,9 +514,9 @@ namespace WinShell
                         // name. For example, "...\Roaming\x\Music.library-ms" becomes
                         // ShellLibraryParsingName + "\Music.library-ms".
                         s1 = System.IO.Path.GetFileName(s1);
-                        // If ShellLibraryParsingName is still null, String.Concat treats it as
-                        // empty and the result starts with a backslash.
-                        s1 = System.String.Concat(System.String.Concat(ShellLibraryParsingName, @"\"), s1);
+                        // If ShellLibraryParsingName is still null, it counts as empty and the
+                        // result starts with a backslash.
+                        s1 = ShellLibraryParsingName + @"\" + s1;
 
                         if (ShellChange != null)
                             ShellChange(ShellChangeID.ShellChangeID_MediaLibraryAdd, s1, s2);
@@ -544,7 +544,7 @@ namespace WinShell
                           s1.EndsWith(".library-ms", StringComparison.CurrentCultureIgnoreCase))
                     {
                         s1 = System.IO.Path.GetFileName(s1);
-                        s1 = System.String.Concat(System.String.Concat(ShellLibraryParsingName, @"\"), s1);
+                        s1 = ShellLibraryParsingName + @"\" + s1;
 
                         if (ShellChange != null)
                             ShellChange(ShellChangeID.ShellChangeID_MediaLibraryRemove, s1, s2);
@@ -587,7 +587,7 @@ namespace WinShell
                           s1.EndsWith(".library-ms", StringComparison.CurrentCultureIgnoreCase))
                     {
                         s1 = System.IO.Path.GetFileName(s1);
-                        s1 = System.String.Concat(System.String.Concat(ShellLibraryParsingName, @"\"), s1);
+                        s1 = ShellLibraryParsingName + @"\" + s1;
 
                         if (ShellChange != null)
                             ShellChange(ShellChangeID.ShellChangeID_MediaLibraryUpdate, s1, s2);
@@ -609,10 +609,10 @@ namespace WinShell
                             s2.EndsWith(".library-ms", StringComparison.CurrentCultureIgnoreCase))
                     {
                         s1 = System.IO.Path.GetFileName(s1);
-                        s1 = System.String.Concat(System.String.Concat(ShellLibraryParsingName, @"\"), s1);
+                        s1 = ShellLibraryParsingName + @"\" + s1;
 
                         s2 = System.IO.Path.GetFileName(s2);
-                        s2 = System.String.Concat(System.String.Concat(ShellLibraryParsingName, @"\"), s2);
+                        s2 = ShellLibraryParsingName + @"\" + s2;
 
                         if (ShellChange != null)
                             ShellChange(ShellChangeID.ShellChangeID_MediaLibraryRename, s1, s2);
